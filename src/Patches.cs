@@ -5,7 +5,7 @@
  * a project is hidden, the prefix finds the first codex entry that discovers that project. It sums
  * the recorded study for that entry's linked mutant or studiable linked things, and keeps the
  * project hidden while the sum is below the threshold. That threshold is copied from the mod
- * settings whenever a save loads.
+ * settings when a game starts or a save loads.
  */
 using HarmonyLib;
 using RimWorld;
@@ -40,7 +40,7 @@ namespace AnomalyStudyReveal
         public Dictionary<MutantDef, float> mutantStudyAmounts = new Dictionary<MutantDef, float>();
 
         public StudyTrackerComponent(Game game){
-            
+            studyRequired = LoadedModManager.GetMod<AnomalyStudyReveal>().settings.studyRequired;
         }
 
         public void RecordStudy(ThingDef def, float amount)

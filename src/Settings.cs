@@ -1,6 +1,6 @@
 /*
  * Registers the mod's settings page, whose slider sets the study threshold. The value is stored
- * through ModSettings and copied into the tracker component each time a save loads.
+ * through ModSettings and copied into the tracker component when a game starts or a save loads.
  */
 using UnityEngine;
 using Verse;
