@@ -1,5 +1,5 @@
-// Stand-in for the game (Verse): its mods, settings window, defs and running game, only as far as
-// the mod and the example call them. The screen is the console: a label prints its text.
+// Stand-in for the game (Verse), only as far as the mod and the example call it. The screen is the
+// console: a label prints its text.
 using UnityEngine;
 
 namespace Verse;

@@ -14,7 +14,8 @@ public class JobTests
     // Each test starts with nothing saved, the mod created afresh and a new game.
     public JobTests()
     {
-        GenFilePaths.ConfigFolderPath = Directory.CreateTempSubdirectory().FullName;
+        if (Directory.Exists(GenFilePaths.ConfigFolderPath = Path.GetTempPath() + "JobTests"))
+            Directory.Delete(GenFilePaths.ConfigFolderPath, true);
         Run("restart", "newgame");
     }
 
