@@ -53,12 +53,12 @@ public class AnomalyStudyReveal: Mod
 public class AnomalyStudyRevealSettings: ModSettings
 {
     /// <summary>
-    /// Stays -1 until a value has been chosen and saved.
+    /// Stays 1 until a value has been chosen and saved.
     /// </summary>
-    public int studyRequired = -1;
+    public int studyRequired = 1;
     public override void ExposeData()
     {
-        Scribe_Values.Look(ref studyRequired, "studyRequired", -1);
+        Scribe_Values.Look(ref studyRequired, "studyRequired", 1);
         base.ExposeData();
     }
 }

@@ -52,7 +52,7 @@ public class JobTests
     [Fact]
     public void SettingsKeptUntilTheNextStart()
     {
-        Assert.Equal(-1, Setting);
+        Assert.Equal(1, Setting);
         Run("settings 30", "restart");
         Assert.Equal(30, Setting);
     }
